@@ -61,6 +61,21 @@ REG_BINARY = 3,
 REG_DWORD = 4,
 REG_MULTI_SZ = 7
 }
+
+/// <summary>
+/// The options and disposition of RegCreateKeyEx, with the native values.
+/// </summary>
+enum RegistryOptions : int
+{
+REG_OPTION_NON_VOLATILE = 0,
+REG_OPTION_VOLATILE = 1
+}
+
+enum RegistryDisposition : int
+{
+REG_CREATED_NEW_KEY = 1,
+REG_OPENED_EXISTING_KEY = 2
+}
 }
 
 

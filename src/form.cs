@@ -491,8 +491,8 @@ public sealed class EventRouter
                                                                             System.Reflection.BindingFlags.Static |
                                                                             System.Reflection.BindingFlags.IgnoreCase);
 
-        host.Routines.Remove(SUB + StringResolver.Resolve(-352252159)+ EventName);
-        host.Routines.Add(SUB + StringResolver.Resolve(-352252159) + EventName, host.Routines[TargetFunction]);
+        host.Routines.Remove(SUB + StringResolver.Resolve(-352252159)+ EventName.ToLower(AppHost.Culture));
+        host.Routines.Add(SUB + StringResolver.Resolve(-352252159) + EventName.ToLower(AppHost.Culture), host.Routines[TargetFunction]);
         if (e != null) e.AddEventHandler(Item, new System.EventHandler(RaiseEvent)); else throw new System.Exception(StringResolver.Resolve(-352252103));
     }
 
