@@ -19,16 +19,23 @@ public class RouterAndDeviceTests
         return sub + StringResolver.Resolve(-352252159) + eventName.ToLower(AppHost.Culture);
     }
 
+    /// <summary>Binds the source's Fired event, as a script does, to a routine named "routine".</summary>
+    static EventRouter Bind(AppHost host, Source source, AppHost.ActionCallback routine)
+    {
+        EventRouter router = new EventRouter(host);
+        router.nameByControl[source] = "source";
+        host.Routines["routine"] = routine;
+        router.BindEvent(source, "source", "Fired", "routine");
+        return router;
+    }
+
     [Fact]
     public void BoundEventRunsItsRoutineWithTheSenderName()
     {
         AppHost host = new AppHost();
-        EventRouter router = new EventRouter(host);
         Source source = new Source();
-        router.nameByControl[source] = "source";
         string sender = null;
-        host.Routines["routine"] = new AppHost.ActionCallback(delegate { sender = host.CurrentSender; });
-        router.BindEvent(source, "source", "Fired", "routine");
+        EventRouter router = Bind(host, source, delegate { sender = host.CurrentSender; });
         source.Fire();
         Assert.Equal("source", sender);
         Assert.ThrowsAny<Exception>(() => router.BindEvent(source, "source", "Missing", "routine"));
@@ -46,12 +53,9 @@ public class RouterAndDeviceTests
     {
         AppHost host = new AppHost();
         DrawingForm main = Support.NewForm(host, "main");
-        EventRouter router = new EventRouter(host);
         Source source = new Source();
-        router.nameByControl[source] = "source";
         Thread ranOn = null;
-        host.Routines["routine"] = new AppHost.ActionCallback(delegate { ranOn = Thread.CurrentThread; });
-        router.BindEvent(source, "source", "Fired", "routine");
+        Bind(host, source, delegate { ranOn = Thread.CurrentThread; });
         main.ShowForm();
         new Thread(source.Fire).Start();
         for (int i = 0; i < 500 && ranOn == null; i++) { Application.DoEvents(); Thread.Sleep(10); }
