@@ -147,6 +147,9 @@ public sealed class DrawingForm : System.Windows.Forms.Form , IEventBindable , I
 
     protected override void Dispose(bool disposing)
     {
+        if (canvasGraphics != null) canvasGraphics.Dispose();
+        if (overlayGraphics != null) overlayGraphics.Dispose();
+        brush.Dispose(); pen.Dispose(); overlayAttributes.Dispose();
         if (backBitmap != null) backBitmap.Dispose();
         if (overlayBitmap != null) overlayBitmap.Dispose();
         base.Dispose(disposing);
@@ -163,7 +166,7 @@ public sealed class DrawingForm : System.Windows.Forms.Form , IEventBindable , I
         get { return this.backBitmap; }
         set
         {
-            if (value == null) { this.canvasGraphics.FillRectangle(new SolidBrush(this.BackColor), 0, 0, this.Width, this.Height); }
+            if (value == null) { using (SolidBrush b = new SolidBrush(this.BackColor)) this.canvasGraphics.FillRectangle(b, 0, 0, this.Width, this.Height); }
             else
             {
                 Rectangle srcrect = new Rectangle(0, 0, value.Width, value.Height);
@@ -272,7 +275,7 @@ public sealed class DrawingForm : System.Windows.Forms.Form , IEventBindable , I
         set
         {
             base.BackColor = value;
-            this.canvasGraphics.FillRectangle(new SolidBrush(this.BackColor), 0, 0, this.Width, this.Height);
+            using (SolidBrush b = new SolidBrush(this.BackColor)) this.canvasGraphics.FillRectangle(b, 0, 0, this.Width, this.Height);
             this.Refresh();
         }
     }
@@ -335,14 +338,14 @@ public sealed class DrawingForm : System.Windows.Forms.Form , IEventBindable , I
     }
 
     /// <summary>
-    /// A new Font is built on each call from the form's font name and style at size S. The text
-    /// wraps and is clipped inside the rectangle.
+    /// A new Font is built on each call from the form's font name and style at size S, and disposed
+    /// after drawing. The text wraps and is clipped inside the rectangle.
     /// </summary>
     public void DrawText(System.Drawing.Graphics myGraphics, string s, double S, int X, int Y, int X2, int Y2, System.Drawing.Color c)
     {
         Rectangle r = new Rectangle(Math.Min(X,X2), Math.Min(Y,Y2),Math.Abs(X2-X), Math.Abs(Y2-Y));
         this.brush.Color = c;
-        myGraphics.DrawString(s, new Font(this.Font.Name, (float)S, this.Font.Style), this.brush, r);
+        using (Font f = new Font(this.Font.Name, (float)S, this.Font.Style)) myGraphics.DrawString(s, f, this.brush, r);
         r.Height += 1;
         r.Width += 1;
         this.Invalidate(r);
@@ -513,8 +516,8 @@ public sealed class EventRouter
     /// <summary>
     /// The sender must be an object[] holding the control key at [0] and the event name at [1].
     /// Calls from a thread other than the script thread are moved to the main form's thread through
-    /// Invoke. Only one pending sender is kept at a time. Any failure, including a missing routine,
-    /// is swallowed.
+    /// Invoke. Only one pending sender is kept at a time, so such calls take turns. Any failure,
+    /// including a missing routine, is swallowed.
     /// </summary>
     public void RaiseEvent(object sender, System.EventArgs e)
     {
@@ -522,8 +525,11 @@ public sealed class EventRouter
         {
             if (host.ScriptThread != null && host.ScriptThread != System.Threading.Thread.CurrentThread)
             {
-                this.pendingSender = sender;
-                if (host.MainForm != null) host.MainForm.Invoke(pendingHandler);
+                lock (pendingHandler)
+                {
+                    this.pendingSender = sender;
+                    if (host.MainForm != null) host.MainForm.Invoke(pendingHandler);
+                }
                 return;
             }
 
