@@ -166,7 +166,7 @@ public sealed class DrawingForm : System.Windows.Forms.Form , IEventBindable , I
         get { return this.backBitmap; }
         set
         {
-            if (value == null) { using (SolidBrush b = new SolidBrush(this.BackColor)) this.canvasGraphics.FillRectangle(b, 0, 0, this.Width, this.Height); }
+            if (value == null) { this.brush.Color = this.BackColor; this.canvasGraphics.FillRectangle(this.brush, 0, 0, this.Width, this.Height); }
             else
             {
                 Rectangle srcrect = new Rectangle(0, 0, value.Width, value.Height);
@@ -275,7 +275,7 @@ public sealed class DrawingForm : System.Windows.Forms.Form , IEventBindable , I
         set
         {
             base.BackColor = value;
-            using (SolidBrush b = new SolidBrush(this.BackColor)) this.canvasGraphics.FillRectangle(b, 0, 0, this.Width, this.Height);
+            this.brush.Color = this.BackColor; this.canvasGraphics.FillRectangle(this.brush, 0, 0, this.Width, this.Height);
             this.Refresh();
         }
     }
