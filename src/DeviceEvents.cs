@@ -44,7 +44,7 @@ void HandleDeactivate(System.IntPtr window)
 	for (int i = 0; i < keys.Length; i++) UnregisterFunc1(MOD_WIN, keys[i]);
 }
 
-void HandleActivate(int id)
+void HandleHotKey(int id)
 {
 	hotKeyId = id;
 	if (hotKeyHandler != null) hotKeyHandler(handlerArgs, System.EventArgs.Empty);

@@ -258,13 +258,12 @@ public HotKeyWindow(System.Windows.Forms.Form form, bool trackActivation, int[] 
 
 protected override void WndProc(ref Microsoft.WindowsCE.Forms.Message message)
 {
-	int msg = message.Msg;
-	switch (msg)
+	switch (message.Msg)
 	{
 		// 0x0312 is WM_HOTKEY. Its WParam carries the id that was given to RegisterHotKey, and
 		// that id is passed on as an int. Every other message goes to the base MessageWindow.
 		case 0x0312:
-			HandleActivate(((System.IntPtr)message.WParam).ToInt32());
+			HandleHotKey(message.WParam.ToInt32());
 			break;
 		default:
 			base.WndProc(ref message);
