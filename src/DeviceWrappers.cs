@@ -95,13 +95,13 @@ private static extern bool CryptGenRandom(System.IntPtr provider, int length, by
 private sealed class NativeMethods
 {
 
-public static readonly uint DefaultContextFlags = 32771;
+public static readonly uint CALG_MD5 = 32771;
 
-public static readonly uint VerifyContextFlags = 26113;
+public static readonly uint CALG_DES = 26113;
 
-public static readonly uint NewKeysetFlags = 26114;
+public static readonly uint CALG_RC2 = 26114;
 
-public static readonly uint EphemeralKeyFlags = 26625;
+public static readonly uint CALG_RC4 = 26625;
 
 [System.Runtime.InteropServices.DllImport("coredll.dll")]
 public static extern bool CryptAcquireContext(ref System.IntPtr provider, string container, string providerName, System.UInt32 providerType, System.UInt32 flags);
