@@ -284,20 +284,20 @@ public sealed class DrawingForm : System.Windows.Forms.Form , IEventBindable , I
     /// <summary>
     /// The invalidated square is one pixel larger than the ellipse's bounds on each axis, and then
     /// grows by one more. This covers the outline pixels drawn on the right and bottom edges.
-    /// Example: centre (10,10) with cRay 3 invalidates (7,7) with size 8x8.
+    /// Example: centre (10,10) with radius 3 invalidates (7,7) with size 8x8.
     /// </summary>
-    public void DrawCircle(System.Drawing.Graphics myGraphics, int X, int Y, int cRay, System.Drawing.Color c, bool fill)
+    public void DrawCircle(System.Drawing.Graphics myGraphics, int X, int Y, int radius, System.Drawing.Color c, bool fill)
     {
-        Rectangle r = new Rectangle(X-cRay, Y-cRay, 2*cRay+1, 2*cRay+1);
+        Rectangle r = new Rectangle(X-radius, Y-radius, 2*radius+1, 2*radius+1);
         if (fill)
         {
             this.brush.Color = c;
-            myGraphics.FillEllipse(this.brush, X-cRay, Y-cRay, 2*cRay, 2*cRay);
+            myGraphics.FillEllipse(this.brush, X-radius, Y-radius, 2*radius, 2*radius);
         }
         else
         {
             this.pen.Color = c;
-            myGraphics.DrawEllipse(pen, X-cRay,Y-cRay, 2*cRay,2*cRay );
+            myGraphics.DrawEllipse(pen, X-radius,Y-radius, 2*radius,2*radius );
         }
         r.Height += 1;
         r.Width += 1;
@@ -338,14 +338,14 @@ public sealed class DrawingForm : System.Windows.Forms.Form , IEventBindable , I
     }
 
     /// <summary>
-    /// A new Font is built on each call from the form's font name and style at size S, and disposed
-    /// after drawing. The text wraps and is clipped inside the rectangle.
+    /// A new Font is built on each call from the form's font name and style at the given size, and
+    /// disposed after drawing. The text wraps and is clipped inside the rectangle.
     /// </summary>
-    public void DrawText(System.Drawing.Graphics myGraphics, string s, double S, int X, int Y, int X2, int Y2, System.Drawing.Color c)
+    public void DrawText(System.Drawing.Graphics myGraphics, string s, double size, int X, int Y, int X2, int Y2, System.Drawing.Color c)
     {
         Rectangle r = new Rectangle(Math.Min(X,X2), Math.Min(Y,Y2),Math.Abs(X2-X), Math.Abs(Y2-Y));
         this.brush.Color = c;
-        using (Font f = new Font(this.Font.Name, (float)S, this.Font.Style)) myGraphics.DrawString(s, f, this.brush, r);
+        using (Font f = new Font(this.Font.Name, (float)size, this.Font.Style)) myGraphics.DrawString(s, f, this.brush, r);
         r.Height += 1;
         r.Width += 1;
         this.Invalidate(r);
@@ -404,20 +404,20 @@ public sealed class DrawingForm : System.Windows.Forms.Form , IEventBindable , I
     }
 
     /// <summary>
-    /// Same as DrawPolygonFromGrid, but X comes from sX starting at interiorX and Y from sY
-    /// starting at interiorY. Both lists must hold count entries from their start index.
+    /// Same as DrawPolygonFromGrid, but X comes from sX starting at startX and Y from sY
+    /// starting at startY. Both lists must hold count entries from their start index.
     /// </summary>
-    public void DrawPolygonFromLists(System.Drawing.Graphics myGraphics, string[] sX, int interiorX,string[] sY, int interiorY, int count, System.Drawing.Color c, bool fill)
+    public void DrawPolygonFromLists(System.Drawing.Graphics myGraphics, string[] sX, int startX,string[] sY, int startY, int count, System.Drawing.Color c, bool fill)
     {
         int minX, maxX, minY, maxY;
         System.Drawing.Point[] P = new Point[count];
-        P[0].X = (int)Double.Parse(sX[interiorX], AppHost.Culture); minX = maxX = P[0].X;
-        P[0].Y = (int)Double.Parse(sY[interiorY], AppHost.Culture); minY = maxY = P[0].Y;
+        P[0].X = (int)Double.Parse(sX[startX], AppHost.Culture); minX = maxX = P[0].X;
+        P[0].Y = (int)Double.Parse(sY[startY], AppHost.Culture); minY = maxY = P[0].Y;
         for (int i = 1; i < count; i++)
         {
-            P[i].X = (int)Double.Parse(sX[interiorX + i], AppHost.Culture);
+            P[i].X = (int)Double.Parse(sX[startX + i], AppHost.Culture);
             minX = Math.Min(minX, P[i].X); maxX = Math.Max(maxX, P[i].X);
-            P[i].Y = (int)Double.Parse(sY[interiorY + i], AppHost.Culture);
+            P[i].Y = (int)Double.Parse(sY[startY + i], AppHost.Culture);
             minY = Math.Min(minY, P[i].Y); maxY = Math.Max(maxY, P[i].Y);
         }
 
@@ -576,7 +576,7 @@ public sealed class ScriptHelpers
 {
     AppHost host;
     [System.Runtime.InteropServices.DllImport("CoreDll.DLL", EntryPoint = "PlaySound", SetLastError = true)]
-    private static extern int PlaySound(string fileName, int i, int j);
+    private static extern int PlaySound(string fileName, int module, int flags);
     int soundAsyncFlag = 1;
     /// <summary>
     /// These are the standard PlaySound flags: the name is a file path, and playback is
