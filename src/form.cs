@@ -169,8 +169,7 @@ public sealed class DrawingForm : System.Windows.Forms.Form , IEventBindable , I
             if (value == null) { this.brush.Color = this.BackColor; this.canvasGraphics.FillRectangle(this.brush, 0, 0, this.Width, this.Height); }
             else
             {
-                Rectangle srcrect = new Rectangle(0, 0, value.Width, value.Height);
-                canvasGraphics.DrawImage(value, this.clientBounds, srcrect, GraphicsUnit.Pixel);
+                canvasGraphics.DrawImage(value, this.clientBounds, new Rectangle(0, 0, value.Width, value.Height), GraphicsUnit.Pixel);
             }
             this.Refresh();
         }
@@ -614,8 +613,7 @@ public sealed class ScriptHelpers
     {
         if (start + len > stringa.Length)
         {
-            string app = new string(' ', start + len - stringa.Length);
-            stringa=stringa + app;
+            stringa=stringa + new string(' ', start + len - stringa.Length);
         }
         return stringa.Substring(start, len);
     }
